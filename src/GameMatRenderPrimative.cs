@@ -110,16 +110,16 @@ namespace AstralGamingMat
 
         /// <summary>
         /// Hands the instance origins to the cell shape of the mat type and returns that shape.
+        /// With distinct, an instance repeated at the same cell and height is handed on once: a
+        /// measured path lists each cell several times, and stacked copies of a translucent
+        /// colour would turn it opaque.
         /// </summary>
-        private ShaderRenderObject Prepare(GameMatType mat_type)
+        private ShaderRenderObject Prepare(GameMatType mat_type, bool distinct)
         {
             ShaderRenderObject cell = (mat_type == GameMatType.Hex) ? hex_cell : square_cell;
-            Vector3[] origins = new Vector3[positions.Count];
-            for (int k = 0; k < origins.Length; k++)
-            {
-                origins[k] = positions[k].CartesianCenter(mat_type) + new Vector3(0, 0, heights[k]);
-            }
-            cell.SetInstances(origins, Enumerable.Repeat(1.0f, origins.Length).ToArray());
+            IEnumerable<Vector3> origins = positions.Select((p, k) => p.CartesianCenter(mat_type) + new Vector3(0, 0, heights[k]));
+            Vector3[] instances = (distinct ? origins.Distinct() : origins).ToArray();
+            cell.SetInstances(instances, Enumerable.Repeat(1.0f, instances.Length).ToArray());
             return cell;
         }
 
@@ -131,7 +131,7 @@ namespace AstralGamingMat
             }
             shader.SetTexture(Texture);
             shader.color = Color;
-            Prepare(mat_type).Draw(PrimitiveType.TriangleFan);
+            Prepare(mat_type, true).Draw(PrimitiveType.TriangleFan);
         }
 
         /// <summary>
@@ -146,7 +146,7 @@ namespace AstralGamingMat
             shader.SetTexture(ShaderProgram.TexturePreset.SolidColor);
             shader.color = Color;
             GL.LineWidth(width);
-            Prepare(mat_type).DrawConnectingLine();
+            Prepare(mat_type, false).DrawConnectingLine();
             GL.LineWidth(1);
         }
     }

@@ -44,22 +44,37 @@ namespace AstralGamingMat
             square = new ShaderRenderObject(verts, coords);
         }
 
+        /// <summary>
+        /// Draws the text in the upper half of the square, above the position, shrunk to fit, in
+        /// white over a black shadow so that the tint shows over any cell.
+        /// </summary>
         private void DrawText()
         {
             if (texture != 0)
             {
                 GL.DeleteTexture(texture);
             }
-            using (Bitmap image = new Bitmap(128, 128))
+            using (Bitmap image = new Bitmap(256, 256))
             using (Graphics g = Graphics.FromImage(image))
-            using (Font font = new Font(FontFamily.GenericSansSerif, 28, FontStyle.Bold, GraphicsUnit.Pixel))
             using (StringFormat format = new StringFormat())
             {
+                RectangleF area = new RectangleF(0, 0, image.Width, image.Height / 2);
                 format.Alignment = StringAlignment.Center;
                 format.LineAlignment = StringAlignment.Center;
                 g.Clear(System.Drawing.Color.Transparent);
                 g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
-                g.DrawString(Text, font, Brushes.White, new RectangleF(0, 0, image.Width, image.Height), format);
+
+                float font_size = 64;
+                using (Font font = new Font(FontFamily.GenericSansSerif, font_size, FontStyle.Bold, GraphicsUnit.Pixel))
+                {
+                    SizeF text_size = g.MeasureString(Text, font);
+                    font_size *= System.Math.Min(1, System.Math.Min(area.Width / text_size.Width, area.Height / text_size.Height));
+                }
+                using (Font font = new Font(FontFamily.GenericSansSerif, font_size, FontStyle.Bold, GraphicsUnit.Pixel))
+                {
+                    g.DrawString(Text, font, Brushes.Black, new RectangleF(area.X + 3, area.Y + 3, area.Width, area.Height), format);
+                    g.DrawString(Text, font, Brushes.White, area, format);
+                }
                 texture = ShaderProgram.LoadTexture(image);
             }
             drawn_text = Text;

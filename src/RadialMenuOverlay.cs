@@ -203,6 +203,9 @@ namespace AstralGamingMat
                 // Terrain choices are drawn as textured circles with an outline, all other choices
                 // as square icons.
                 bool paint_type = false;
+                // Images are drawn untinted; without this they took the colour left by the last
+                // wedge, the blue square or the black outline drawn before them.
+                shader.color = new Vector4(1, 1, 1, 1);
 
                 switch (menuOrder[i])
                 {

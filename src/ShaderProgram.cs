@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
 using OpenTK;
 using OpenTK.Graphics.ES30;
 
@@ -207,19 +208,30 @@ namespace AstralGamingMat
             int texture = GL.GenTexture();
             GL.BindTexture(TextureTarget.Texture2D, texture);
 
-            using (Bitmap flipped = new Bitmap(image))
-            {
-                flipped.RotateFlip(RotateFlipType.RotateNoneFlipY);
-                BitmapData data = flipped.LockBits(new Rectangle(0, 0, flipped.Width, flipped.Height), ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-                GL.TexImage2D(TextureTarget2d.Texture2D, 0, TextureComponentCount.Rgba, data.Width, data.Height, 0, (OpenTK.Graphics.ES30.PixelFormat)All.BgraExt, PixelType.UnsignedByte, data.Scan0);
-                flipped.UnlockBits(data);
-            }
+            BitmapData data = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            byte[] pixels = new byte[data.Stride * data.Height];
+            Marshal.Copy(data.Scan0, pixels, 0, pixels.Length);
+            image.UnlockBits(data);
+            GL.TexImage2D(TextureTarget2d.Texture2D, 0, TextureComponentCount.Rgba, image.Width, image.Height, 0, (OpenTK.Graphics.ES30.PixelFormat)All.BgraExt, PixelType.UnsignedByte, FlipRows(pixels, data.Stride));
 
             GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Linear);
             GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)TextureMagFilter.Linear);
             GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, (int)TextureWrapMode.Repeat);
             GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, (int)TextureWrapMode.Repeat);
             return texture;
+        }
+
+        /// <summary>
+        /// The rows in the other order: bitmaps run top down, GL's pixels bottom up.
+        /// </summary>
+        public static byte[] FlipRows(byte[] pixels, int stride)
+        {
+            byte[] flipped = new byte[pixels.Length];
+            for (int row = 0; row < pixels.Length / stride; row++)
+            {
+                Array.Copy(pixels, row * stride, flipped, pixels.Length - (row + 1) * stride, stride);
+            }
+            return flipped;
         }
     }
 }

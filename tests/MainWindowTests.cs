@@ -30,37 +30,36 @@ namespace AstralGamingMat.Tests
         [Fact]
         public void StartsAndDrawsTheHexGrid()
         {
-            MainWindow window = TestWindow.Open();
-            try
+            TestWindow.With(window =>
             {
                 Assert.Equal(GameMatType.Hex, window.mat_type);
                 // Past the splash.
                 window.splash_start = -10;
-                double share = BrightShare(window);
-                Assert.InRange(share, 0.03, 0.5);
-            }
-            finally
-            {
-                window.Close();
-            }
+                Assert.InRange(BrightShare(window), 0.03, 0.5);
+
+                // The bright pixels are the grid's lines.
+                window.show_grid = false;
+                Assert.InRange(BrightShare(window), 0, 0.001);
+            });
         }
 
         [Fact]
         public void ShaderSourcesCompileAndLinkAndFaultsAreReported()
         {
-            MainWindow window = TestWindow.Open();
-            string vertex = ShaderSource.vertex;
-            try
+            TestWindow.With(window =>
             {
-                new ShaderProgram();
-                ShaderSource.vertex = vertex.Replace("gl_Position = vec4(vertex, 1);", "gl_Position = vertex;");
-                Assert.Throws<InvalidOperationException>(() => new ShaderProgram());
-            }
-            finally
-            {
-                ShaderSource.vertex = vertex;
-                window.Close();
-            }
+                string vertex = ShaderSource.vertex;
+                try
+                {
+                    new ShaderProgram();
+                    ShaderSource.vertex = vertex.Replace("gl_Position = vec4(vertex, 1);", "gl_Position = vertex;");
+                    Assert.Throws<InvalidOperationException>(() => new ShaderProgram());
+                }
+                finally
+                {
+                    ShaderSource.vertex = vertex;
+                }
+            });
         }
     }
 }

@@ -21,7 +21,23 @@ namespace AstralGamingMat.Tests
     /// </summary>
     static class TestWindow
     {
-        public static MainWindow Open()
+        /// <summary>
+        /// Runs the test on a new window, closing it (and its web server) afterwards.
+        /// </summary>
+        public static void With(Action<MainWindow> test)
+        {
+            MainWindow window = Open();
+            try
+            {
+                test(window);
+            }
+            finally
+            {
+                window.Close();
+            }
+        }
+
+        private static MainWindow Open()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();

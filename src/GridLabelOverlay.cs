@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using OpenTK;
 using OpenTK.Graphics.ES30;
@@ -68,7 +69,7 @@ namespace AstralGamingMat
                 using (Font font = new Font(FontFamily.GenericSansSerif, font_size, FontStyle.Bold, GraphicsUnit.Pixel))
                 {
                     SizeF text_size = g.MeasureString(Text, font);
-                    font_size *= System.Math.Min(1, System.Math.Min(area.Width / text_size.Width, area.Height / text_size.Height));
+                    font_size *= Math.Min(1, Math.Min(area.Width / text_size.Width, area.Height / text_size.Height));
                 }
                 using (Font font = new Font(FontFamily.GenericSansSerif, font_size, FontStyle.Bold, GraphicsUnit.Pixel))
                 {

@@ -38,6 +38,21 @@ namespace AstralGamingMat.Tests
         }
 
         [Fact]
+        public void SwitchingTheMatShowsADistanceOnlyForAMeasuredPath()
+        {
+            TestWindow.With(window =>
+            {
+                TestWindow.Choose(window, RadialMenuOverlay.MenuChoice.ToggleHex);
+                Assert.Equal("", Label(window.measure));
+
+                window.measure.Add(new GameMatPosition(0, 0), false);
+                window.measure.Add(new GameMatPosition(2, 2), false);
+                TestWindow.Choose(window, RadialMenuOverlay.MenuChoice.ToggleHex);
+                Assert.Equal("20", Label(window.measure));
+            });
+        }
+
+        [Fact]
         public void DistanceColourAndPickingRules()
         {
             TestWindow.With(window =>

@@ -33,5 +33,26 @@ namespace AstralGamingMat.Tests
                 Assert.Equal(window.CellAt(fixed_point.X, fixed_point.Y), TestWindow.Field<GameMatRenderPrimative>(window.measure, "measure").EndPosition());
             });
         }
+
+        [Fact]
+        public void APressOnTheMatTakesBackTheFocusThatTheWheelGoesTo()
+        {
+            TestWindow.With(window =>
+            {
+                Control mat = TestWindow.Field<Control>(window, "gl_control");
+                using (Form other = new Form())
+                {
+                    // A window that took the focus, as a closed dialog leaves it.
+                    other.Show();
+                    other.Focus();
+                    Application.DoEvents();
+                    Assert.False(mat.Focused);
+
+                    TestWindow.Click(window, MouseButtons.Left, new Point(300, 200));
+                    Application.DoEvents();
+                    Assert.True(mat.Focused);
+                }
+            });
+        }
     }
 }

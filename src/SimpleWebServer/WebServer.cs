@@ -66,10 +66,11 @@ namespace SimpleWebServer
             {
                 _listener.Start();
             }
-            catch (HttpListenerException e)
+            catch (System.ComponentModel.Win32Exception e)
             {
                 // A failed start is shown to the user and the object is still built; Run then
-                // stops at once because IsListening is false.
+                // stops at once because IsListening is false. Mono throws a SocketException, not
+                // an HttpListenerException, when the port is taken; both are Win32Exceptions.
                 System.Windows.Forms.MessageBox.Show(e.Message + ": code " + e.ErrorCode.ToString());
             }
         }

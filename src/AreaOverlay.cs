@@ -125,7 +125,9 @@ namespace AstralGamingMat
             set
             {
                 _startPoint = value;
-                ComputeTransformMatrix(false);
+                // The cone and arc are anchored at the start, so a new start is forced through
+                // even when the stop cell is the same.
+                ComputeTransformMatrix(true);
             }
         }
 
@@ -593,10 +595,10 @@ namespace AstralGamingMat
                             {
                                 delta_hex = -60;
                             }
-                            // Snaps to a 60 degree hex direction. The offset and the added 360
-                            // keep the value positive before integer division: 100 degrees for a
-                            // cone gives 60.
-                            totalNormal = 60 * ((totalNormal + delta_hex + 360) / 60);
+                            // Snaps to the nearest 60 degree hex direction. The offset, half a
+                            // step to round and the added 360 keep the value positive before
+                            // integer division: 100 degrees for a cone gives 60.
+                            totalNormal = 60 * ((totalNormal + delta_hex + 30 + 360) / 60);
                         }
                         else
                         {
@@ -607,7 +609,7 @@ namespace AstralGamingMat
                             }
                             // Same snapping to 90 degree steps for square grids; an arc shifts by
                             // a whole step because its band is drawn on one side.
-                            totalNormal = 90 * ((totalNormal + delta_square + 360) / 90);
+                            totalNormal = 90 * ((totalNormal + delta_square + 45 + 360) / 90);
                         }
 
                         _transform = Matrix4.CreateRotationZ((float)((double)totalNormal * Math.PI / 180.0)) * Matrix4.CreateTranslation(drawCenter);

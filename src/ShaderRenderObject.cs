@@ -89,9 +89,9 @@ namespace AstralGamingMat
             GL.EnableVertexAttribArray(3);
             GL.BindBuffer(BufferTarget.ArrayBuffer, visibility_vbo);
             GL.VertexAttribPointer(3, 1, VertexAttribPointerType.Float, false, sizeof(float), 0);
-            // The line VAO reuses attribute 3 with divisor 1 while drawing one instance, so every
-            // point in the strip reads the first visibility value only.
-            GL.VertexAttribDivisor(3, 1);
+            // Divisor 0 here, as for the origins, so each point in the strip reads its own
+            // visibility value.
+            GL.VertexAttribDivisor(3, 0);
 
             //leave primary vao as default bound object. caller should update this rendering object before rendering. 
             GL.BindVertexArray(0);

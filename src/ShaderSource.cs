@@ -192,7 +192,7 @@ void main()
     else if (texture_mode == 5) // Threat area
     {
         float theta = acos(dot(normalize(vTextureCoord), vec2(1,0)));
-        if (vTextureCoord.y < 0) theta = 1.28-theta;
+        if (vTextureCoord.y < 0) theta = 6.2831853-theta;
         float alpha = 0.5 * cos(10*time + 30 * theta) + 0.5;
         fragment_color = basic_color;
         fragment_color.w = alpha;

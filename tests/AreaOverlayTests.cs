@@ -56,6 +56,26 @@ namespace AstralGamingMat.Tests
         }
 
         [Fact]
+        public void ConeChosenInTheWindowStartsAtEachPressAndCoversTheCellAimedAt()
+        {
+            TestWindow.With(window =>
+            {
+                TestWindow.Choose(window, RadialMenuOverlay.MenuChoice.Cone);
+                // A press inside the cell the cursor already stands in still moves the cone there.
+                GameMatPosition start = P(2, 0);
+                TestWindow.Click(window, MouseButtons.Left, TestWindow.PixelOf(window, start));
+                Assert.Equal(start.CartesianCenter(GameMatType.Hex), TestWindow.Field<Matrix4>(window.area, "_transform").Row3.Xyz);
+
+                // 79 degrees from the start and 15 ft away: the cone turns to the nearest direction
+                // and covers it.
+                GameMatPosition aim = P(1, 3);
+                window.OnGLMouseMove(null, TestWindow.Mouse(MouseButtons.None, TestWindow.PixelOf(window, aim)));
+                Matrix4 transform = TestWindow.Field<Matrix4>(window.area, "_transform");
+                Assert.Contains(aim, Area(window.area).Select(p => GameMatPosition.GetFromCartesian(GameMatType.Hex, Vector3.TransformPosition(p.CartesianCenter(GameMatType.Hex), transform).Xy)));
+            });
+        }
+
+        [Fact]
         public void RadiusAndConeCells()
         {
             WithOverlay(GameMatType.Hex, area =>

@@ -26,7 +26,7 @@ namespace AstralGamingMat
         private float max_radius = 0.6f;
 
         /// <summary>
-        /// The max radius if conisdered in pixels
+        /// The max radius if considered in pixels
         /// </summary>
         private float max_pixel_radius = 200f;
 
@@ -63,7 +63,7 @@ namespace AstralGamingMat
         /// </summary>
         /// <param name="width">This is the pixel width of the screen</param>
         /// <param name="height">This is the pixel height of the screen</param>
-        public void Build(float width, float height, OpenTK.Vector3 center, MenuChoice[] options)
+        public void Build(float width, float height, Vector3 center, MenuChoice[] options)
         {
             // Build must run before Render or ChoiceFromVector, since both read menuOrder and
             // aspect, and Render also uses the meshes.
@@ -105,63 +105,60 @@ namespace AstralGamingMat
                 verts = new Vector3[2 * wedge_steps];
 
                 // get the angle we want to build wedge around
-                double theta = ((float)i + 0.5f) / (float)(wedge_count) * 2.0f * Math.PI;
+                double theta = (i + 0.5f) / wedge_count * 2.0f * Math.PI;
                 // build this offset to the center of the wedge
-                Vector3 i_offset = new Vector3((float)(Math.Cos(theta)), (float)(Math.Sin(theta)) * aspect, 0);
+                Vector3 i_offset = new Vector3((float)Math.Cos(theta), (float)Math.Sin(theta) * aspect, 0);
 
                 // for each swing step
                 for (int j = 0; j < wedge_steps; j++)
                 {
                     // build the angle of the vertex point
-                    double alpha = theta + ((float)(j) / ((float)wedge_steps-1)-0.5f)*((2*Math.PI)/(wedge_count));
-                    Vector2 vector_offset = Vector2.Zero;
+                    double alpha = theta + ((float)j / (wedge_steps - 1) - 0.5f) * (2 * Math.PI / wedge_count);
 
                     // build the points for off the edges of the wedge
-                    vector_offset = new Vector2((float)(Math.Cos(alpha)), (float)(Math.Sin(alpha)) * aspect) * (min_radius-gap_size);
+                    Vector2 vector_offset = new Vector2((float)Math.Cos(alpha), (float)Math.Sin(alpha) * aspect) * (min_radius - gap_size);
                     // Inner and outer points alternate so the array draws as a single triangle
                     // strip.
-                    verts[2 * j] = new Vector3(vector_offset.X, vector_offset.Y, i_depth) + center + i_offset * (gap_size);
+                    verts[2 * j] = new Vector3(vector_offset.X, vector_offset.Y, i_depth) + center + i_offset * gap_size;
 
-                    vector_offset = new Vector2((float)(Math.Cos(alpha)), (float)(Math.Sin(alpha)) * aspect) * (max_radius-gap_size);
-                    verts[2 * j + 1] = new Vector3(vector_offset.X, vector_offset.Y, i_depth) + center + i_offset * (gap_size);
+                    vector_offset = new Vector2((float)Math.Cos(alpha), (float)Math.Sin(alpha) * aspect) * (max_radius - gap_size);
+                    verts[2 * j + 1] = new Vector3(vector_offset.X, vector_offset.Y, i_depth) + center + i_offset * gap_size;
                 }
 
-                Vector3[] ss = new Vector3[4];
-
-                ss = new Vector3[4];
+                Vector3[] square_verts = new Vector3[4];
                 // Icons sit at 70% of the outer radius along the wedge centre, at depth -1 so they
                 // are in front of the wedges.
-                ss[0] = new Vector3(-square_size, -square_size * aspect, -1) + i_offset * max_radius * square_offset + center;
-                ss[1] = new Vector3(square_size, -square_size * aspect, -1) + i_offset * max_radius * square_offset + center;
-                ss[2] = new Vector3(square_size, square_size * aspect, -1) + i_offset * max_radius * square_offset + center;
-                ss[3] = new Vector3(-square_size, square_size * aspect, -1) + i_offset * max_radius * square_offset + center;
+                square_verts[0] = new Vector3(-square_size, -square_size * aspect, -1) + i_offset * max_radius * square_offset + center;
+                square_verts[1] = new Vector3(square_size, -square_size * aspect, -1) + i_offset * max_radius * square_offset + center;
+                square_verts[2] = new Vector3(square_size, square_size * aspect, -1) + i_offset * max_radius * square_offset + center;
+                square_verts[3] = new Vector3(-square_size, square_size * aspect, -1) + i_offset * max_radius * square_offset + center;
 
-                Vector2[] uvs = new Vector2[4];
-                uvs[0] = new Vector2(0, 0);
-                uvs[1] = new Vector2(1, 0);
-                uvs[2] = new Vector2(1, 1);
-                uvs[3] = new Vector2(0, 1);
+                Vector2[] square_uvs = new Vector2[4];
+                square_uvs[0] = new Vector2(0, 0);
+                square_uvs[1] = new Vector2(1, 0);
+                square_uvs[2] = new Vector2(1, 1);
+                square_uvs[3] = new Vector2(0, 1);
 
 
                 // circles take a lot of steps since i want them to take up a decent portion of the overlay
-                Vector3[] cs = new Vector3[wedge_steps + 2];
-                Vector2[] uv = new Vector2[wedge_steps + 2];
-                cs[0] = i_offset * max_radius * square_offset + center;
-                uv[0] = new Vector2(0.5f, 0.5f);
+                Vector3[] circle_verts = new Vector3[wedge_steps + 2];
+                Vector2[] circle_uvs = new Vector2[wedge_steps + 2];
+                circle_verts[0] = i_offset * max_radius * square_offset + center;
+                circle_uvs[0] = new Vector2(0.5f, 0.5f);
 
                 // Runs through sp == wedge_steps so the last rim point repeats the first, closing
                 // the fan and the outline strip. The array size of wedge_steps + 2 allows for the
                 // centre point plus this closing point.
                 for (int sp = 0; sp <= wedge_steps; sp++)
                 {
-                    Vector2 this_step = new Vector2((float)(Math.Cos(sp * 2 * Math.PI / wedge_steps)), (float)(Math.Sin(sp * 2 * Math.PI / wedge_steps)));
-                    cs[sp + 1] = new Vector3(this_step.X * square_size, this_step.Y * square_size * aspect, -1) + i_offset * max_radius * square_offset + center;
-                    uv[sp + 1] = this_step * 0.5f + uv[0];
+                    Vector2 this_step = new Vector2((float)Math.Cos(sp * 2 * Math.PI / wedge_steps), (float)Math.Sin(sp * 2 * Math.PI / wedge_steps));
+                    circle_verts[sp + 1] = new Vector3(this_step.X * square_size, this_step.Y * square_size * aspect, -1) + i_offset * max_radius * square_offset + center;
+                    circle_uvs[sp + 1] = this_step * 0.5f + circle_uvs[0];
                 }
 
                 wedges[i] = new ShaderRenderObject(verts);
-                squares[i] = new ShaderRenderObject(ss, uvs);
-                circles[i] = new ShaderRenderObject(cs, uv);
+                squares[i] = new ShaderRenderObject(square_verts, square_uvs);
+                circles[i] = new ShaderRenderObject(circle_verts, circle_uvs);
             }
         }
 
@@ -187,7 +184,7 @@ namespace AstralGamingMat
                     // if the current wedge is the selected wedge, change its color
                     this_color = selected_color;
                 }
-                if (menuOrder[i] == RadialMenuOverlay.MenuChoice.Blank)
+                if (menuOrder[i] == MenuChoice.Blank)
                 {
                     // blank wedges are always greyed out
                     this_color = blank_color;
@@ -424,10 +421,10 @@ namespace AstralGamingMat
 
             // Wedge i covers angles from i to i + 1 of count. The modulo folds an angle of exactly
             // 2 pi back to wedge 0.
-            int sum = ((int)Math.Floor(wedge_count * angle / (2 * Math.PI))) % wedge_count;
+            int wedge_index = (int)Math.Floor(wedge_count * angle / (2 * Math.PI)) % wedge_count;
 
-            if ((sum >= 0) && (sum < wedge_count))
-                return menuOrder[sum];
+            if ((wedge_index >= 0) && (wedge_index < wedge_count))
+                return menuOrder[wedge_index];
             else
                 return MenuChoice.Null;
         }

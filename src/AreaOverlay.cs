@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using OpenTK;
-using OpenTK.Graphics.ES30;
-using OpenTK.Platform;
 
 namespace AstralGamingMat
 {
@@ -281,7 +279,7 @@ namespace AstralGamingMat
 
             // Cosine scaled to thousandths and truncated so cells on the exact edge angle are not
             // lost to float rounding; PI/6 gives 866.
-            double theshold = (int)(Math.Cos(theta) * 1000.0);
+            double threshold = (int)(Math.Cos(theta) * 1000.0);
 
             Vector3 aimVector3 = (stopGMPos.CartesianCenter(gameMatType) - startGMPos.CartesianCenter(gameMatType));
             Vector3 aimNormal = aimVector3.Normalized();
@@ -304,7 +302,7 @@ namespace AstralGamingMat
 
                     // Cells are built around the origin, and the transform later moves them to the
                     // start cell.
-                    if (GameMatPosition.Distance(gameMatType, newGMP, GameMatPosition.Origin) <= radius && (int)(Vector3.Dot(newNorm, aimNormal) * 1000f) >= theshold)
+                    if (GameMatPosition.Distance(gameMatType, newGMP, GameMatPosition.Origin) <= radius && (int)(Vector3.Dot(newNorm, aimNormal) * 1000f) >= threshold)
                     {
                         matPositions.Add(newGMP);
                     }
@@ -612,7 +610,7 @@ namespace AstralGamingMat
                             totalNormal = 90 * ((totalNormal + delta_square + 45 + 360) / 90);
                         }
 
-                        _transform = Matrix4.CreateRotationZ((float)((double)totalNormal * Math.PI / 180.0)) * Matrix4.CreateTranslation(drawCenter);
+                        _transform = Matrix4.CreateRotationZ((float)(totalNormal * Math.PI / 180.0)) * Matrix4.CreateTranslation(drawCenter);
                     }
                     break;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using OpenTK;
 
 namespace AstralGamingMat
@@ -35,7 +34,7 @@ namespace AstralGamingMat
         /// Hue is in degrees in X, saturation and value in Y and Z; 60 with full saturation and
         /// value gives yellow (1, 1, 0).
         /// </summary>
-        private Vector4 hsv_color = new Vector4((float)60, 1, 1, 1);
+        private Vector4 hsv_color = new Vector4(60, 1, 1, 1);
 
         public int Count { get { return measure.InstanceCount; } }
 
@@ -44,9 +43,7 @@ namespace AstralGamingMat
         /// </summary>
         public void ShowDistance(GameMatType t)
         {
-            var c = 5 * measure.DistanceBetweenInstances(t);
-
-            label.Text = c.ToString();
+            label.Text = (5 * measure.DistanceBetweenInstances(t)).ToString();
         }
 
         /// <summary>
@@ -187,7 +184,7 @@ namespace AstralGamingMat
             // Each call moves the hue by 10 degrees in the direction of delta's sign, whatever its
             // size. Adding 360 first keeps the result non-negative before the modulo, so 0 stepped
             // down gives 350. A delta of zero leaves the hue unchanged.
-            hsv_color.X = ((hsv_color.X + 360 + 10 * Math.Sign(delta))) % 360;
+            hsv_color.X = (hsv_color.X + 360 + 10 * Math.Sign(delta)) % 360;
             // The line and marker colours are read fresh in Render, but the label stores its own
             // copy and has to be updated here.
             label.color = rgb_color;
@@ -216,7 +213,7 @@ namespace AstralGamingMat
                 // f is how far into the sector the hue lies; at hue 90, i is 1 and f is 0.5.
                 float f = h - i;
                 float p = v * (1 - s);
-                float q = v * (1 - s * (f));
+                float q = v * (1 - s * f);
                 float t = v * (1 - s * (1 - f));
                 switch (i)
                 {

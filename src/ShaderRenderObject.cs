@@ -2,10 +2,6 @@ using System;
 using System.Linq;
 using OpenTK;
 using OpenTK.Graphics.ES30;
-using OpenTK.Graphics;
-using System.Drawing;
-
-using PrimitiveType = OpenTK.Graphics.ES30.PrimitiveType;
 
 namespace AstralGamingMat
 {
@@ -123,17 +119,17 @@ namespace AstralGamingMat
             instance_count = origins.Count();
         }
 
-        public void Draw(PrimitiveType primative)
+        public void Draw(PrimitiveType primitive)
         {
             GL.BindVertexArray(vao);
-            GL.DrawArraysInstanced(primative, 0, vertex_count, instance_count);
+            GL.DrawArraysInstanced(primitive, 0, vertex_count, instance_count);
 
             // Unbinding after each draw keeps later VAO state changes elsewhere from altering this
             // object's bindings.
             GL.BindVertexArray(0);
         }
 
-        public void Draw(PrimitiveType primative, int first_vertex)
+        public void Draw(PrimitiveType primitive, int first_vertex)
         {
             // Out-of-range starts are ignored rather than passed to GL; for 6 vertices and
             // first_vertex 2, 4 vertices are drawn per instance.
@@ -143,7 +139,7 @@ namespace AstralGamingMat
             }
 
             GL.BindVertexArray(vao);
-            GL.DrawArraysInstanced(primative, first_vertex, vertex_count - first_vertex, instance_count);
+            GL.DrawArraysInstanced(primitive, first_vertex, vertex_count - first_vertex, instance_count);
 
             GL.BindVertexArray(0);
         }

@@ -1,7 +1,5 @@
-using System;
-using System.Linq;
-
 using System.IO;
+
 namespace AstralGamingMat
 {
     class ShaderSource
@@ -601,8 +599,8 @@ Implementation as:
             string vertexPath = @"C:\glsl\agm_vertex.glsl";
             string fragmentPath = @"C:\glsl\agm_fragment.glsl";
 
-            System.IO.File.WriteAllText(vertexPath, vertex);
-            System.IO.File.WriteAllText(fragmentPath, fragment);
+            File.WriteAllText(vertexPath, vertex);
+            File.WriteAllText(fragmentPath, fragment);
 
 
         }

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using OpenTK;
 using OpenTK.Graphics.ES30;
 

@@ -1,10 +1,3 @@
-using System;
-using System.Drawing.Imaging;
-using System.Net.NetworkInformation;
-using System.Net.Sockets;
-
-using AstralGamingMat.Properties;
-
 namespace AstralGamingMat
 {
     class WebServerSource

@@ -20,8 +20,8 @@ namespace SimpleWebServer
         {
             List<string> prefixes = new List<string>();
             prefixes.Add("http://localhost:" + port.ToString() + "/");
-            var addresses = NetworkInterface.GetAllNetworkInterfaces();
-            foreach (var ni in addresses)
+            var interfaces = NetworkInterface.GetAllNetworkInterfaces();
+            foreach (var ni in interfaces)
             {
                 var ipProps = ni.GetIPProperties();
                 foreach (var ip in ipProps.UnicastAddresses)
